@@ -1,0 +1,10 @@
+namespace TerminalService.Sdk.Enums
+{
+    public enum TerminalTaskStatus
+    {
+        InProcess,
+        Success,
+        Failed,
+        Created
+    }
+}

@@ -1,0 +1,10 @@
+using RabbitMQ.Client;
+
+namespace TerminalService.Sdk.RabbitMQ
+{
+    public interface IBusRabbitMQ
+    {
+        bool IsConnected { get; }
+        IModel Client { get; }
+    }
+}
