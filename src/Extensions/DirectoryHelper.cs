@@ -12,7 +12,7 @@ namespace TerminalService.Sdk.Extensions
         public static void ClearReadOnlyDeep(DirectoryInfo parentDirectory)
         {
             ClearReadOnly(parentDirectory);
-            parentDirectory.GetDirectories().ToList().ForEach(ClearReadOnly);
+            parentDirectory.GetDirectories().ToList().ForEach(ClearReadOnlyDeep);
         }
 
         private static void ClearReadOnly(DirectoryInfo parentDirectory)

@@ -1,0 +1,6 @@
+namespace TerminalService.Sdk.Models.Devices
+{
+    public abstract class BaseDeviceData
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace TerminalService.Sdk.RabbitMQ.Models
+{
+    public class CryptoProperty
+    {
+    }
+}
