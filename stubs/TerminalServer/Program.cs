@@ -5,7 +5,9 @@ using System.Text;
 using System.Text.Json.Nodes;
 using RabbitMQ.Client;
 
-var app = WebApplication.Create(args);
+var builder = WebApplication.CreateBuilder(args);
+builder.Logging.SetMinimumLevel(LogLevel.Warning);
+var app = builder.Build();
 var settings = app.Configuration;
 var token = settings["Token"];
 var bus = new ConnectionFactory
