@@ -9,6 +9,7 @@ trap 'kill "${pids[@]}" 2>/dev/null || true' EXIT
 
 dotnet build tests/TerminalService.Sdk.Tests
 dotnet build stubs/TerminalServer
+dotnet build example
 
 if ! (exec 3<>/dev/tcp/127.0.0.1/5672) 2>/dev/null; then
     pidfile=/tmp/rabbitmq-test.pid

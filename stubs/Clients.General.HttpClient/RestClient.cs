@@ -24,7 +24,7 @@ namespace Clients.General.HttpClient
         {
             var message = new HttpRequestMessage(request.Method, request.Path);
 
-            foreach (var header in request.Headers ?? new System.Collections.Generic.Dictionary<string, object>())
+            foreach (var header in request.Headers ?? new())
             {
                 message.Headers.TryAddWithoutValidation(header.Key, header.Value?.ToString());
             }
