@@ -25,7 +25,6 @@ namespace TerminalService.Sdk.Services
         private readonly RabbitMqFabric _rabbitMqFabric;
         private readonly Dictionary<string, Action<JToken>> _taskHandlers = new Dictionary<string, Action<JToken>>();
         private readonly List<Action<JToken>> _configHandlers = new List<Action<JToken>>();
-        private IBusRabbitMQ _bus;
 
         public TerminalService(
             ILogger logger,
@@ -71,11 +70,11 @@ namespace TerminalService.Sdk.Services
         {
             var connect = await ConnectAsync(cancellationToken);
 
-            _bus = _rabbitMqFabric.Create(connect);
+            var bus = _rabbitMqFabric.Create(connect);
 
-            var consumer = new EventingBasicConsumer(_bus.Client);
+            var consumer = new EventingBasicConsumer(bus.Client);
             consumer.Received += OnMessageReceived;
-            _bus.Client.BasicConsume(connect.ClientName, true, consumer);
+            bus.Client.BasicConsume(connect.ClientName, true, consumer);
         }
 
         public void SubscribeUpdateConfiguration<TConfig>(Action<TConfig> update) where TConfig : class
