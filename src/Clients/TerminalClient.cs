@@ -103,6 +103,7 @@ namespace TerminalService.Sdk.Clients
             catch (Exception ex)
             {
                 _logger?.Error(ex, "[{Client}] {ExceptionMessage}", nameof(TerminalClient), ex.Message);
+                throw;
             }
         }
 

@@ -32,7 +32,7 @@ namespace TerminalService.Sdk.Extensions
                     var configValue = propertyInfoConf?.GetValue(config);
                     var newValue = propertyInfoNew.GetValue(newConfig);
 
-                    if (configValue != newValue && !Equals(configValue, value))
+                    if (!Equals(configValue, newValue) && !Equals(newValue, value))
                         propertyInfoConf?.SetValue(config, Convert.ChangeType(newValue, type));
                 }
 
@@ -78,8 +78,9 @@ namespace TerminalService.Sdk.Extensions
 
                 return config;
             }
-            catch
+            catch (Exception ex)
             {
+                Log.Information(ex, "[{Method}] is failed: {ExMessage}", nameof(ApplyDiffValue), ex.Message);
                 return config;
             }
         }

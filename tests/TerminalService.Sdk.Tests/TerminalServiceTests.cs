@@ -56,7 +56,7 @@ namespace TerminalService.Sdk.Tests
             var applied = new TaskCompletionSource<Settings>();
             var values = new TaskCompletionSource<Settings>();
             service.SubscribeUpdateConfiguration<Settings>(settings => updated.TrySetResult(settings));
-            service.SubscribeUpdateConfiguration(() => new Settings { Volume = 1, Name = "old" }, settings => applied.TrySetResult(settings));
+            service.SubscribeUpdateConfiguration(() => new Settings { Name = "old" }, settings => applied.TrySetResult(settings));
             service.SubscribeUpdateConfigurationValue(() => current, settings => values.TrySetResult(settings));
             await service.ConnectWithMqAsync();
 
@@ -64,6 +64,7 @@ namespace TerminalService.Sdk.Tests
 
             Assert.Equal(5, Await(updated).Volume);
             Assert.Equal(5, Await(applied).Volume);
+            Assert.Equal("old", Await(applied).Name);
             Assert.Same(current, Await(values));
             Assert.Equal(5, current.Volume);
             Assert.Equal("old", current.Name);
@@ -118,7 +119,7 @@ namespace TerminalService.Sdk.Tests
 
         public class Settings
         {
-            public int Volume { get; set; }
+            public int? Volume { get; set; }
             public string Name { get; set; }
         }
     }
