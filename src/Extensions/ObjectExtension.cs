@@ -28,11 +28,10 @@ namespace TerminalService.Sdk.Extensions
                         continue;
 
                     var type = Nullable.GetUnderlyingType(propertyInfoNew.PropertyType) ?? propertyInfoNew.PropertyType;
-                    ValueType value = null;
                     var configValue = propertyInfoConf?.GetValue(config);
                     var newValue = propertyInfoNew.GetValue(newConfig);
 
-                    if (!Equals(configValue, newValue) && !Equals(newValue, value))
+                    if (!Equals(configValue, newValue) && newValue != null)
                         propertyInfoConf?.SetValue(config, Convert.ChangeType(newValue, type));
                 }
 
